@@ -11,7 +11,7 @@ public class KJRender : KJSingleton<KJRender>
   protected override void OnInitialize()
   {
     holder = new GameObject("KJ Render Holder"); 
-    DontDestroyOnLoad(holder);
+    UnityEngine.Object.DontDestroyOnLoad(holder);
     renderDict = new Dictionary<string, KJRenderInfo>();
     Reset();
     base.OnInitialize();
@@ -103,7 +103,7 @@ public class KJRender : KJSingleton<KJRender>
     RenderTexture renderTexture = new RenderTexture(textureSize, textureSize, 24);
     Texture2D texture = new Texture2D(textureSize, textureSize, TextureFormat.ARGB32, false);
 
-    renderCamera = (Instantiate(Resources.Load("KJRenderCamera")) as GameObject).GetComponent<Camera>();
+    renderCamera = (UnityEngine.Object.Instantiate(Resources.Load("KJRenderCamera")) as GameObject).GetComponent<Camera>();
     renderCamera.orthographicSize = this.camSize;
     renderCamera.aspect = 1f;
     renderCamera.targetTexture = renderTexture;
@@ -189,7 +189,7 @@ public class KJRender : KJSingleton<KJRender>
 
     if(renderDict.ContainsKey(fullName) == false)
     {
-      GameObject spriteInfoObject = Instantiate(Resources.Load("KJSpriteInfo")) as GameObject;
+      GameObject spriteInfoObject = UnityEngine.Object.Instantiate(Resources.Load("KJSpriteInfo")) as GameObject;
       KJSpriteInfo spriteInfo = spriteInfoObject.GetComponent<KJSpriteInfo>();
       spriteInfo.Deploy(name, directory);
       spriteInfoList.Add(spriteInfo);
@@ -234,12 +234,12 @@ public class KJRender : KJSingleton<KJRender>
     for(int i = spriteInfoList.Count - 1; i > -1; i--)
     {
       KJSpriteInfo spriteInfo = spriteInfoList[i];
-      DestroyImmediate(spriteInfo.gameObject);
+      UnityEngine.Object.DestroyImmediate(spriteInfo.gameObject);
     }
 
     if(this.renderCamera != null)
     {
-      DestroyImmediate(renderCamera.gameObject);
+      UnityEngine.Object.DestroyImmediate(renderCamera.gameObject);
       this.renderCamera = null;
     }
 

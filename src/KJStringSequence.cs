@@ -23,6 +23,8 @@ public class KJStringSequence
     public void Set(string originalText, float updateSpeed, int charactersPerUpdate)
     {
         this.originalText = originalText;
+        this.updateSpeed = updateSpeed;
+        this.charactersPerUpdate = charactersPerUpdate;
         charCount = 0;
         isDone = false;
     }
