@@ -238,7 +238,7 @@ public class KJPopUp : MonoBehaviour {
             LoadContent(content, true);
 
             // Fade in the background
-            contentBlackTM.Run(KJTween.ColorTo(contentblacker , new Color(0, 0, 0, content.blackerAlpha), fadeTime, OnShowComplete));
+            contentBlackTM.Run(KJTween.ColorTo(contentblacker , new Color(0, 0, 0, content.blackerAlpha), fadeTime, OnShowComplete, KJ.EaseType.Out, KJTime.TimeSpaceType.UI));
 
         } else {
             // Add the current menu to content stack if it is an anchor
@@ -397,7 +397,7 @@ public class KJPopUp : MonoBehaviour {
         hideContentDone = hideBlackDone = false;
 
         // Fade out the background
-        contentBlackTM.Run(KJTween.ColorTo(contentblacker, new Color(0, 0, 0, 0f), fadeTime, OnBlackHideComplete));
+        contentBlackTM.Run(KJTween.ColorTo(contentblacker, new Color(0, 0, 0, 0f), fadeTime, OnBlackHideComplete, KJ.EaseType.Out, KJTime.TimeSpaceType.UI));
 
         // Hide all contents
         HideContent();
@@ -427,10 +427,10 @@ public class KJPopUp : MonoBehaviour {
             KJTime.Pause(KJTime.TimeSpaceType.Game);
 
             // Fade in the background
-            waitBlackTM.Run(KJTween.ColorTo(waitBlacker , new Color(0, 0, 0, 0.85f), fadeTime, OnShowWaitComplete));
+            waitBlackTM.Run(KJTween.ColorTo(waitBlacker , new Color(0, 0, 0, 0.85f), fadeTime, OnShowWaitComplete, KJ.EaseType.Out, KJTime.TimeSpaceType.UI));
 
             // Animate in the loading window
-            waitHolderTM.Run(KJTween.ScaleTo(waitHolder, 1f, fadeTime, null, KJ.EaseType.BackOut));
+            waitHolderTM.Run(KJTween.ScaleTo(waitHolder, 1f, fadeTime, null, KJ.EaseType.BackOut, KJTime.TimeSpaceType.UI));
         }
 
         currentTimeoutDelay = timeout == 0 ? defaultTimeoutDelay : timeout;
@@ -455,10 +455,10 @@ public class KJPopUp : MonoBehaviour {
         }
 
         // Fade out the background
-        waitBlackTM.Run(KJTween.ColorTo(waitBlacker, new Color(0, 0, 0, 0f), fadeTime, OnHideWaitComplete));
+        waitBlackTM.Run(KJTween.ColorTo(waitBlacker, new Color(0, 0, 0, 0f), fadeTime, OnHideWaitComplete, KJ.EaseType.Out, KJTime.TimeSpaceType.UI));
 
         // Hide the wait content
-        waitHolderTM.Run(KJTween.ScaleTo(waitHolder, 0f, fadeTime, null, KJ.EaseType.BackIn));
+        waitHolderTM.Run(KJTween.ScaleTo(waitHolder, 0f, fadeTime, null, KJ.EaseType.BackIn, KJTime.TimeSpaceType.UI));
 
         EndTimeout();
     }
@@ -647,19 +647,19 @@ public class KJPopUp : MonoBehaviour {
         contentHolder.transform.localScale = Vector3.one;
 
         KJMath.SetY(contentHolder.transform, yOut);
-        contentHolderTM.Run(KJTween.MoveYTo(contentHolder, 0, fadeTime, OnContentLoadComplete, KJ.EaseType.Out));
+        contentHolderTM.Run(KJTween.MoveYTo(contentHolder, 0, fadeTime, OnContentLoadComplete, KJ.EaseType.Out, KJTime.TimeSpaceType.UI));
     }
 
     private void AnimateUpSimpleOut() {
-        contentHolderTM.Run(KJTween.MoveYTo(contentHolder, yOut, fadeTime, OnContentHideComplete, KJ.EaseType.In));
+        contentHolderTM.Run(KJTween.MoveYTo(contentHolder, yOut, fadeTime, OnContentHideComplete, KJ.EaseType.In, KJTime.TimeSpaceType.UI));
     }
 
     private void AnimateScaleBackIn() {
-        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 1f, fadeTime, OnContentLoadComplete, KJ.EaseType.BackOut));
+        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 1f, fadeTime, OnContentLoadComplete, KJ.EaseType.BackOut, KJTime.TimeSpaceType.UI));
     }
 
     private void AnimateScaleBackOut() {
-        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 0f, fadeTime, OnContentHideComplete, KJ.EaseType.BackIn));
+        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 0f, fadeTime, OnContentHideComplete, KJ.EaseType.BackIn, KJTime.TimeSpaceType.UI));
     }
 
     private void AnimateNoneIn() {
@@ -672,11 +672,11 @@ public class KJPopUp : MonoBehaviour {
     }
 
     private void AnimateScaleSimpleIn() {
-        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 1f, fadeTime, OnContentLoadComplete, KJ.EaseType.Out));
+        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 1f, fadeTime, OnContentLoadComplete, KJ.EaseType.Out, KJTime.TimeSpaceType.UI));
     }
 
     private void AnimateScaleSimpleOut() {
-        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 0f, fadeTime, OnContentHideComplete, KJ.EaseType.In));
+        contentHolderTM.Run(KJTween.ScaleTo(contentHolder, 0f, fadeTime, OnContentHideComplete, KJ.EaseType.In, KJTime.TimeSpaceType.UI));
 
     }
     #endregion

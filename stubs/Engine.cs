@@ -250,6 +250,7 @@ namespace UnityEngine
             objects.Clear();
             behaviours.Clear();
             pendingDestroy.Clear();
+            scenes.Clear(); // a new play registers its build's scenes again: none from the last play keeps its index
             pendingScene = null;
             building = false;
             Log.Clear();
@@ -323,8 +324,23 @@ namespace UnityEngine
             if(text != null && !string.IsNullOrEmpty(text.text))
                 sb.Append(" \"").Append(text.text).Append('"');
             sb.AppendLine();
-            foreach(Transform child in t.children)
-                Print(sb, child, depth + 1);
+            for(int i = 0; i < t.children.Count; i++)
+            {
+                // a run of like leaves (pooled particles...) prints as one line
+                int same = 1;
+                while(i + same < t.children.Count && t.children[i].children.Count == 0 && t.children[i + same].children.Count == 0
+                    && t.children[i + same].gameObject.name == t.children[i].gameObject.name
+                    && t.children[i + same].gameObject.activeSelf == t.children[i].gameObject.activeSelf)
+                    same++;
+                if(same > 2)
+                {
+                    sb.Append(' ', depth * 2 + 2).Append(t.children[i].gameObject.name).Append(" x").Append(same)
+                        .AppendLine(t.children[i].gameObject.activeSelf ? string.Empty : " (inactive)");
+                    i += same - 1;
+                }
+                else
+                    Print(sb, t.children[i], depth + 1);
+            }
         }
 
         #endregion

@@ -101,10 +101,16 @@ namespace UnityEngine
                 List<GameObject> all = new List<GameObject>();
                 List<KeyValuePair<Component, JsonElement>> pending = new List<KeyValuePair<Component, JsonElement>>();
                 GameObject root = Build(doc.RootElement, null, all, pending);
+                // the first "type" key names the component's class; a later one is its field named type (KCSet.type)
                 foreach(KeyValuePair<Component, JsonElement> pair in pending)
+                {
+                    bool named = false;
                     foreach(JsonProperty property in pair.Value.EnumerateObject())
-                        if(property.Name != "type")
+                        if(named || property.Name != "type")
                             Assign(pair.Key, property.Name, property.Value, all);
+                        else
+                            named = true;
+                }
                 return root;
             }
         }
@@ -127,7 +133,7 @@ namespace UnityEngine
             if(e.TryGetProperty("components", out value))
                 foreach(JsonElement c in value.EnumerateArray())
                 {
-                    Component component = go.AddComponent(TypeOf(c.GetProperty("type").GetString()));
+                    Component component = go.AddComponent(TypeOf(c.EnumerateObject().First(p => p.Name == "type").Value.GetString()));
                     pending.Add(new KeyValuePair<Component, JsonElement>(component, c));
                 }
             if(e.TryGetProperty("children", out value))
