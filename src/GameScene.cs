@@ -254,7 +254,7 @@ public class GameScene : MonoBehaviour {
             KJAchievementManager.Singleton.AceArcher(score);
         }
         KJCanary.PlaySoundEffect("Victory");
-        PopupScore.Deploy("Gameover", score.ToString(), "Play", Regame, string.Empty, null);
+        KJTemplatePopup.Deploy("Gameover", score.ToString(), "Play", Regame, string.Empty, null);
     }
 
     public void OnTapMenu() {
