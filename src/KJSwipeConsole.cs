@@ -63,6 +63,8 @@ public class KJSwipeConsole : MonoBehaviour
 	public void Initialize(IList iList)
 	{
         count = iList.Count;
+        leftArrow.SetActionDelegate(Previous);
+        rightArrow.SetActionDelegate(Next);
 		OnInitialize(iList);
 	}
 

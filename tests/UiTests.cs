@@ -164,7 +164,10 @@ public class UiTests : EngineTest
         KJSwipePage page = Ui<KJSwipePage>("Pages", canvas, 600f, 400f);
         page.swipeObjects = new KJSwipeObject[] { Ui<Row>("Left", canvas, 600f, 400f), Ui<Row>("Mid", canvas, 600f, 400f), Ui<Row>("Right", canvas, 600f, 400f) };
         KJSwipeConsole console = Ui<KJSwipeConsole>("Console", canvas, 600f, 80f);
+        console.transform.localPosition = new Vector3(0f, -300f, 0f);
         KJButtonCore left = Ui<KJButtonCore>("LeftArrow", console.transform, 80f, 80f), right = Ui<KJButtonCore>("RightArrow", console.transform, 80f, 80f);
+        left.transform.localPosition = new Vector3(-260f, 0f, 0f);
+        right.transform.localPosition = new Vector3(260f, 0f, 0f);
         Engine.SetField(console, "leftArrow", left);
         Engine.SetField(console, "rightArrow", right);
         Engine.SetField(console, "kjSwipePage", page);
@@ -184,7 +187,9 @@ public class UiTests : EngineTest
         Assert.Equal(0f, page.swipeObjects[1].transform.position.x - canvas.position.x, 2);
         Assert.True(left.gameObject.activeSelf);
 
-        console.Next();
+        Drag(1220f, 240f, 1220f, 240f);
+        Engine.SetMouse(1220f, 240f, false);
+        Frames(1);
         console.Next();
         Seconds(1f);
         Assert.Equal(3, page.currentPage);
