@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class Program
 {
-    private const string Help = "commands: run [N] | press X Y | move X Y | release | show | quit";
+    private const string Help = "commands: run [N] | press X Y | move X Y | release [X Y] | show | quit";
 
     public static int Main(string[] args)
     {
@@ -36,6 +36,8 @@ public static class Program
                     Engine.RunFrames(1);
                     break;
                 case "release":
+                    if(words.Length > 2)
+                        Engine.SetMouse(Number(words[1]), Number(words[2]), true);
                     Engine.SetMouse(Input.mousePosition.x, Input.mousePosition.y, false);
                     Engine.RunFrames(1);
                     break;
