@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Vertical gradient of its Graphic: topColor at the top, bottomColor at the bottom.
-/// The vertex colouring is Unity's mesh work; the stand-in has no mesh, so here it keeps the colours only.
+/// Vertical gradient of its Graphic: topColor at the top, bottomColor at the bottom (KJBar sets them by its BColor).
 /// </summary>
 public class KJUIGradient : MonoBehaviour {
 
