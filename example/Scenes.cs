@@ -17,6 +17,16 @@ public static class Scenes
     {
         MainCamera();
         Add(null, "AppStart", typeof(KJAppStart));
+        GameObject canvasObject = Add(null, "Canvas", typeof(Canvas), typeof(CanvasScaler));
+        canvasObject.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);
+        Button(canvasObject, "Duel", new Vector3(760f, 540f, 0f), () => Play(false));
+        Button(canvasObject, "Targets", new Vector3(1160f, 540f, 0f), () => Play(true));
+    }
+
+    private static void Play(bool isSecondaryMode)
+    {
+        KJSingleton<Profile>.Singleton.IsSecondaryMode = isSecondaryMode;
+        KJSingleton<KJCore>.Singleton.FadeToScene("Game");
     }
 
     private static void Terrain()
@@ -75,7 +85,7 @@ public static class Scenes
         Engine.SetField(gameScene, "gameHolder", world);
         Engine.SetField(gameScene, "tutorial", tutorialObject);
         Engine.SetField(gameScene, "impact", impact.GetComponent<Impact>());
-        gameScene.menu = Add(canvasObject, "Menu");
+        gameScene.menu = Button(canvasObject, "Menu", new Vector3(1800f, 1020f, 0f), gameScene.OnTapMenu);
         gameScene.rangeBoxEnemy = rangeBox;
         gameScene.DragBar = dragBar;
         gameScene.player = player;
@@ -103,6 +113,17 @@ public static class Scenes
         Engine.SetField(doll, "skinSprites", new[] { run.GetComponent<tk2dSprite>(), aim.GetComponent<tk2dSprite>(), die.GetComponent<tk2dSprite>() });
         Engine.SetField(doll, "skins", isPlayer ? new string[0] : new[] { "Enemy1", "Enemy2", "Enemy3" });
         return unit;
+    }
+
+    // A button as the popups' are: KJButtonCore pressed through KJButtonAnimatorCore, an Image and a Text label.
+    private static GameObject Button(GameObject parent, string name, Vector3 position, KJ.VoidDelegate action)
+    {
+        GameObject go = Add(parent, name, typeof(Image), typeof(KJButtonCore), typeof(KJButtonAnimatorCore));
+        go.transform.localPosition = position;
+        ((RectTransform)go.transform).sizeDelta = new Vector2(200f, 80f);
+        go.GetComponent<KJButtonCore>().SetActionDelegate(action);
+        Add(go, "Label", typeof(Text)).GetComponent<Text>().text = name;
+        return go;
     }
 
     private static AimerLine Line(GameObject parent, string name)

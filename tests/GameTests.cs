@@ -240,8 +240,12 @@ public class GameTests : EngineTest
     [Fact]
     public void SecondaryModeTargetsStandAtGrowingDistancesAHitAdvancesToItAndSpawnsMoreAMissLoses()
     {
-        KJSingleton<Profile>.Singleton.IsSecondaryMode = true;
-        GameScene game = Game();
+        Engine.LoadScene("Landing");
+        Frames(2);
+        Click(GameObject.Find("Targets"));
+        Until(() => GameScene.Singleton != null);
+        Frames(2);
+        GameScene game = GameScene.Singleton;
         Unit player = game.player;
         Assert.Equal(player.x, game.firstRangeOffset);
         KTarget[] targets = Targets();
@@ -274,7 +278,7 @@ public class GameTests : EngineTest
     public void MenuShowsRestartAndExitAndTheSocialButtonsOnlyWhenSignedInRestartReloadsGameExitGoesToLanding()
     {
         GameScene game = Game();
-        game.OnTapMenu();
+        Click(GameObject.Find("Menu"));
         Seconds(0.5f);
         PopupMenu menu = Object.FindObjectOfType<PopupMenu>();
         Assert.Equal(new[] { "-", "-", "Restart", "Exit" }, Buttons(menu).Select(Label));
