@@ -16,11 +16,7 @@ namespace UnityEngine.Advertisements
         /// <summary>Stand-in only: set by a test to make ads answer ready.</summary>
         public static bool StandInReady;
 
-        public static bool isInitialized { get; private set; }
-
-        public static void Initialize(string gameId, bool testMode = false) { isInitialized = true; }
-
-        public static bool IsReady() { return StandInReady; }
+        public static void Initialize(string gameId, bool testMode = false) { }
 
         public static bool IsReady(string placementId) { return StandInReady; }
 
@@ -33,7 +29,6 @@ namespace UnityEngine.Advertisements
         internal static void Reset()
         {
             StandInReady = false;
-            isInitialized = false;
         }
     }
 }

@@ -71,8 +71,6 @@ namespace UnityEngine
             foreach(GameObject go in objects.ToList())
                 if(go.activeInHierarchy)
                     AwakeObject(go);
-            Application.loadedLevel = index;
-            Application.loadedLevelName = name;
 
             if(notify)
                 foreach(MonoBehaviour b in behaviours.ToList())
@@ -104,7 +102,6 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             Time.smoothDeltaTime = deltaTime;
             Time.time += deltaTime;
-            Time.frameCount++;
             Input.BeginFrame();
 
             MonoBehaviour[] snapshot = behaviours.ToArray();
@@ -120,7 +117,6 @@ namespace UnityEngine
                 if(Runs(b) && b.started)
                     Send(b, "Update");
 
-            AudioSource.Advance(deltaTime);
             FlushDestroy();
             if(pendingScene != null)
             {
@@ -258,7 +254,6 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Screen.Reset();
-            AudioSource.Reset();
             Resources.Reset();
             Application.Reset(dataPath ?? Path.Combine(Path.GetTempPath(), "kj-" + Guid.NewGuid().ToString("N")));
             PlayerPrefs.Reset();

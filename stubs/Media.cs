@@ -1,7 +1,6 @@
 // Stand-in for Unity's renderer and audio devices, kept plain: cameras, textures, sprites, materials
 // and shaders hold their values and draw nothing; an AudioSource keeps its clip, volume and pitch and
-// plays through its clip's length frame by frame, silently. Sizes come from the placeholder files.
-using System.Collections.Generic;
+// is playing from Play until Stop, silently. Texture sizes come from the placeholder files.
 
 namespace UnityEngine
 {
@@ -98,25 +97,17 @@ namespace UnityEngine
 
     public static class Gizmos
     {
-        public static Color color;
-
         // Editor-only drawing: nothing to draw here.
         public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 
-    public class AudioClip : Object
-    {
-        public float length { get; internal set; }
-    }
+    public class AudioClip : Object { }
 
     public enum AudioRolloffMode { Logarithmic, Linear, Custom }
 
     public class AudioSource : Behaviour
     {
-        private static readonly List<AudioSource> playing = new List<AudioSource>();
-
         private float _volume = 1f;
-        private float delay;
 
         public AudioClip clip;
         public float pitch = 1f;
@@ -140,52 +131,10 @@ namespace UnityEngine
 
         public void PlayDelayed(float delay)
         {
-            if(clip == null)
-                return;
-            this.delay = delay;
-            time = 0f;
-            isPlaying = true;
-            if(!playing.Contains(this))
-                playing.Add(this);
+            if(clip != null)
+                isPlaying = true;
         }
 
-        public void Stop()
-        {
-            isPlaying = false;
-            time = 0f;
-            playing.Remove(this);
-        }
-
-        internal static void Advance(float deltaTime)
-        {
-            foreach(AudioSource source in playing.ToArray())
-            {
-                if(source.destroyed)
-                {
-                    playing.Remove(source);
-                    continue;
-                }
-                float step = deltaTime;
-                if(source.delay > 0f)
-                {
-                    source.delay -= step;
-                    if(source.delay > 0f)
-                        continue;
-                    step = -source.delay;
-                    source.delay = 0f;
-                }
-                source.time += step * source.pitch;
-                float length = source.clip.length;
-                if(source.time >= length)
-                {
-                    if(source.loop && length > 0f)
-                        source.time %= length;
-                    else
-                        source.Stop();
-                }
-            }
-        }
-
-        internal static void Reset() { playing.Clear(); }
+        public void Stop() { isPlaying = false; }
     }
 }

@@ -37,19 +37,14 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original)
         {
-            return Serialization.Clone(original, null);
+            return Serialization.Clone(original);
         }
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            Object clone = Serialization.Clone(original, null);
+            Object clone = Serialization.Clone(original);
             GameObjectOf(clone).transform.position = position;
             return clone;
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Serialization.Clone(original, parent);
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -60,11 +55,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Instantiate((Object)original, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
         }
 
         internal static GameObject GameObjectOf(Object o)

@@ -1,8 +1,7 @@
 // Stand-in for UnityEngine.Resources: loads from the Resources folder beside the program the prefabs
 // written as <path>.json (format in DESIGN.md), placeholder art (<path>.png -> Texture2D / Sprite, its
-// size read from the file) and sounds (<path>.wav -> AudioClip, its length read from the file).
+// size read from the file) and sounds (<path>.wav -> AudioClip).
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -50,7 +49,8 @@ namespace UnityEngine
             }
             else if(File.Exists(file + ".wav"))
             {
-                asset = Wav(file + ".wav", Path.GetFileName(path));
+                asset = new AudioClip();
+                asset.name = Path.GetFileName(path);
             }
             if(asset != null)
                 cache[key] = asset;
@@ -62,30 +62,6 @@ namespace UnityEngine
         private static int BigEndian(byte[] data, int offset)
         {
             return (data[offset] << 24) | (data[offset + 1] << 16) | (data[offset + 2] << 8) | data[offset + 3];
-        }
-
-        private static AudioClip Wav(string file, string name)
-        {
-            byte[] wav = File.ReadAllBytes(file);
-            int channels = BitConverter.ToInt16(wav, 22);
-            int sampleRate = BitConverter.ToInt32(wav, 24);
-            int bits = BitConverter.ToInt16(wav, 34);
-            int offset = 12, dataSize = 0;
-            while(offset + 8 <= wav.Length)
-            {
-                string id = System.Text.Encoding.ASCII.GetString(wav, offset, 4);
-                int size = BitConverter.ToInt32(wav, offset + 4);
-                if(id == "data")
-                {
-                    dataSize = size;
-                    break;
-                }
-                offset += 8 + size;
-            }
-            AudioClip clip = new AudioClip();
-            clip.name = name;
-            clip.length = (float)dataSize / (sampleRate * channels * (bits / 8));
-            return clip;
         }
     }
 
@@ -128,8 +104,6 @@ namespace UnityEngine
                 go.transform.localPosition = (Vector3)Convert(value, typeof(Vector3), all);
             if(e.TryGetProperty("size", out value))
                 ((RectTransform)go.transform).sizeDelta = (Vector2)Convert(value, typeof(Vector2), all);
-            if(e.TryGetProperty("scale", out value))
-                go.transform.localScale = (Vector3)Convert(value, typeof(Vector3), all);
             if(e.TryGetProperty("components", out value))
                 foreach(JsonElement c in value.EnumerateArray())
                 {
@@ -182,10 +156,10 @@ namespace UnityEngine
             if(t == typeof(bool))
                 return v.GetBoolean();
             if(t.IsEnum)
-                return v.ValueKind == JsonValueKind.String ? Enum.Parse(t, v.GetString()) : Enum.ToObject(t, v.GetInt32());
+                return Enum.Parse(t, v.GetString());
             if(t.IsPrimitive)
                 return System.Convert.ChangeType(v.GetDouble(), t);
-            if(t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Color) || t == typeof(Color32) || t == typeof(Rect))
+            if(t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Color) || t == typeof(Color32))
             {
                 float[] n = v.EnumerateArray().Select(x => (float)x.GetDouble()).ToArray();
                 float At(int i, float d) { return i < n.Length ? n[i] : d; }
@@ -193,8 +167,6 @@ namespace UnityEngine
                     return new Vector2(At(0, 0f), At(1, 0f));
                 if(t == typeof(Vector3))
                     return new Vector3(At(0, 0f), At(1, 0f), At(2, 0f));
-                if(t == typeof(Rect))
-                    return new Rect(At(0, 0f), At(1, 0f), At(2, 0f), At(3, 0f));
                 Color color = new Color(At(0, 0f), At(1, 0f), At(2, 0f), At(3, 1f));
                 return t == typeof(Color) ? (object)color : (Color32)color;
             }
@@ -207,13 +179,6 @@ namespace UnityEngine
                 for(int i = 0; i < items.Length; i++)
                     array.SetValue(Convert(items[i], t.GetElementType(), all), i);
                 return array;
-            }
-            if(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
-            {
-                IList list = (IList)Activator.CreateInstance(t);
-                foreach(JsonElement item in v.EnumerateArray())
-                    list.Add(Convert(item, t.GetGenericArguments()[0], all));
-                return list;
             }
             object instance = Activator.CreateInstance(t, true);
             foreach(JsonProperty property in v.EnumerateObject())

@@ -105,7 +105,7 @@ namespace UnityEngine
 
         #region Instantiate
 
-        internal static Object Clone(Object original, Transform parent)
+        internal static Object Clone(Object original)
         {
             GameObject source = Object.GameObjectOf(original);
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
@@ -118,8 +118,6 @@ namespace UnityEngine
                 foreach(KeyValuePair<Object, Object> pair in map)
                     if(pair.Key is Component from && !(from is Transform))
                         CopyFields(from, pair.Value, map, 0);
-                if(parent != null)
-                    clone.transform.SetParent(parent, false);
             }
             finally
             {

@@ -12,12 +12,10 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float smoothDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
             deltaTime = smoothDeltaTime = time = 0f;
-            frameCount = 0;
         }
     }
 
@@ -37,7 +35,6 @@ namespace UnityEngine
         public static int touchCount { get { return 0; } }
         public static Touch[] touches { get { return new Touch[0]; } }
 
-        public static bool GetMouseButton(int button) { return button == 0 && pressed; }
         public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 
@@ -77,8 +74,6 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate = -1;
-        public static int loadedLevel { get; internal set; }
-        public static string loadedLevelName { get; internal set; }
         public static string persistentDataPath { get; private set; }
 
         // This machine has no internet connection.
@@ -91,8 +86,6 @@ namespace UnityEngine
         internal static void Reset(string dataPath)
         {
             targetFrameRate = -1;
-            loadedLevel = 0;
-            loadedLevelName = string.Empty;
             persistentDataPath = dataPath;
         }
     }
@@ -130,8 +123,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
         public static void Save()
         {

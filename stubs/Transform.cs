@@ -26,11 +26,7 @@ namespace UnityEngine
             set { localEulerAngles = _parent == null ? value : value - _parent.eulerAngles; }
         }
 
-        public Quaternion localRotation
-        {
-            get { return Quaternion.Euler(localEulerAngles); }
-            set { localEulerAngles = value.eulerAngles; }
-        }
+        public Quaternion localRotation { get { return Quaternion.Euler(localEulerAngles); } }
 
         public Transform parent
         {

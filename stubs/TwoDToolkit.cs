@@ -52,14 +52,6 @@ public class tk2dSprite : MonoBehaviour
 
     public Color color = Color.white;
 
-    public tk2dSpriteCollectionData Collection { get { return collection; } }
-
-    public int spriteId
-    {
-        get { return _spriteId; }
-        set { _spriteId = value; }
-    }
-
     public bool SetSprite(tk2dSpriteCollectionData newCollection, string spriteName)
     {
         int id = newCollection.GetSpriteIdByName(spriteName);
@@ -68,10 +60,5 @@ public class tk2dSprite : MonoBehaviour
         collection = newCollection;
         _spriteId = id;
         return true;
-    }
-
-    public bool SetSprite(string spriteName)
-    {
-        return collection != null && SetSprite(collection, spriteName);
     }
 }

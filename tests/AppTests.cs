@@ -75,7 +75,7 @@ public class AppTests : EngineTest
         Engine.RegisterScene("Empty", () => new GameObject("Main Camera").AddComponent<Camera>());
         Engine.LoadScene("Boot");
         Seconds(2.5f);
-        int boot = Application.loadedLevel;
+        const int boot = 3; // registered after Scenes' Landing, Terrain and Game
         KJDefaultTransitioner transitioner = Transitioner;
         int game = 0, ui = 0, system = 0;
         KJTime.Add(KJTime.TimeSpaceType.Game, () => game++);
@@ -84,10 +84,10 @@ public class AppTests : EngineTest
         KJSingleton<KJCore>.Singleton.FadeToScene("Empty");
         Frames(10);
         Assert.InRange(transitioner.blackOut.color.a, 0.5f, 0.95f);
-        Assert.Equal("Boot", Application.loadedLevelName);
+        Assert.NotNull(GameObject.Find("AppStart"));
 
         Seconds(0.5f);
-        Assert.Equal("Empty", Application.loadedLevelName);
+        Assert.Null(GameObject.Find("AppStart"));
         Assert.Null(KJPool.GetNew("Coin"));
         int gameThen = game, uiThen = ui, systemThen = system;
         Frames(5);
@@ -99,7 +99,7 @@ public class AppTests : EngineTest
 
         KJSingleton<KJCore>.Singleton.FadeToScene(boot);
         Seconds(1f);
-        Assert.Equal("Boot", Application.loadedLevelName);
+        Assert.NotNull(GameObject.Find("AppStart"));
         Assert.Equal(KJTransitioner.FadeType.Out, transitioner.fadeState);
         Assert.True(transitioner.bar.gameObject.activeInHierarchy);
         Seconds(2f);

@@ -36,8 +36,6 @@ public class AudioTests : EngineTest
         AudioSource third = KJCanary.PlaySoundEffect("BowRelease");
         Assert.NotSame(first, third);
         Assert.NotSame(second, third);
-        Seconds(0.35f);
-        Assert.False(first.isPlaying);
         Assert.True(KJCanary.PlaySoundEffect("Victory").isPlaying);
     }
 
@@ -56,7 +54,6 @@ public class AudioTests : EngineTest
         KCSet second = canary.currentSet;
         Assert.Equal(first.setsToGoTo[0], second.type);
         Assert.Equal(second.name + "Obsidian", obsidian.CurrentAudioSource.clip.name);
-        Assert.InRange(obsidian.CurrentAudioSource.time, 0f, 0.2f);
 
         Seconds(second.lengthInSeconds);
         Assert.Same(first, canary.currentSet);

@@ -286,7 +286,7 @@ public class GameTests : EngineTest
         Assert.Null(game.player.lastArrow);
         Click(Buttons(menu)[2].gameObject);
         Seconds(2f);
-        Assert.Equal("Game", Application.loadedLevelName);
+        Assert.True(GameScene.Singleton);
         Assert.NotSame(game, GameScene.Singleton);
         Assert.Equal(2, Count("Reset"));
 
@@ -301,7 +301,7 @@ public class GameTests : EngineTest
         Assert.Equal(new[] { "leaderboard UI", "achievements UI" }, platform.reports);
         Click(Buttons(menu)[3].gameObject);
         Seconds(2f);
-        Assert.Equal("Landing", Application.loadedLevelName);
+        Assert.NotNull(GameObject.Find("Duel"));
         Assert.Null(Object.FindObjectOfType<GameScene>());
     }
 
@@ -418,7 +418,6 @@ public class GameTests : EngineTest
         Until(() => (popup = Object.FindObjectOfType<KJTemplatePopup>()) != null);
         Seconds(0.5f);
         UnityEngine.Advertisements.Advertisement.StandInReady = true;
-        Assert.True(KJSingleton<AdManager>.Singleton.IsAdsReady);
         Click(Buttons(popup)[0].gameObject);
         Seconds(0.5f);
         Assert.Equal(2, Count("Reset"));

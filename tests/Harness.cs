@@ -20,6 +20,6 @@ public abstract class EngineTest
 
     protected static void Seconds(float seconds)
     {
-        Engine.RunFrames(Mathf.RoundToInt(seconds * 60f));
+        Engine.RunFrames((int)System.Math.Round(seconds * 60f));
     }
 }

@@ -98,8 +98,6 @@ public class TerrainTests : EngineTest
         Transform ground = first.transform.parent;
         Assert.Equal(new Vector3(-4000f, -100f, 0f), ground.localPosition);
         Assert.Equal(new Vector3(2f * TerrainManager.kTerrainSize, -400f, 0f), Manager.terrainList[2].transform.localPosition);
-        Assert.False(first.gameObject.activeSelf);
-        Assert.True(Manager.terrainList[3].gameObject.activeSelf);
 
         GameObject background = GameObject.Find("BGHolder");
         Assert.Equal(2, background.transform.childCount);

@@ -96,7 +96,7 @@ public class UiTests : EngineTest
         bar.SetSegments(1);
         Assert.Equal(0, holder.childCount);
 
-        bar.mainBar.GetComponent<KJUIGradient>().topColor = Color.clear;
+        bar.mainBar.GetComponent<KJUIGradient>().topColor = new Color(0f, 0f, 0f, 0f);
         HashSet<Color> mains = new HashSet<Color>(), backs = new HashSet<Color>();
         foreach(KJBar.BColor colour in System.Enum.GetValues(typeof(KJBar.BColor)))
         {
@@ -105,7 +105,7 @@ public class UiTests : EngineTest
             Color main = copy.mainBar.GetComponent<KJUIGradient>().topColor, back = copy.backBar.GetComponent<KJUIGradient>().topColor;
             if(colour == KJBar.BColor.Custom)
             {
-                Assert.Equal(Color.clear, main);
+                Assert.Equal(new Color(0f, 0f, 0f, 0f), main);
                 continue;
             }
             mains.Add(main);
@@ -241,19 +241,20 @@ public class UiTests : EngineTest
         tk2dSprite first = new GameObject("first").AddComponent<tk2dSprite>(), second = new GameObject("second").AddComponent<tk2dSprite>();
         KJRender.SetSprite(first, "Sample", "Textures");
         KJRender.SetSprite(second, "Sample", "Textures");
-        tk2dSpriteCollectionData collection = first.Collection;
-        Assert.Same(collection, second.Collection);
+        Transform holder = GameObject.Find("KJ Render Holder").transform;
+        Assert.Equal(1, holder.childCount);
+        tk2dSpriteCollectionData collection = holder.GetChild(0).GetComponent<tk2dSpriteCollectionData>();
+        Assert.Equal("SC: Textures/Sample", collection.name);
         Assert.Equal("Textures/Sample", collection.spriteCollectionName);
-        Assert.Equal(64f, collection.regions[first.spriteId].width);
-        Assert.Equal(32f, collection.regions[first.spriteId].height);
-        Assert.Equal(1, GameObject.Find("KJ Render Holder").transform.childCount);
+        Assert.Equal(64f, collection.regions[0].width);
+        Assert.Equal(32f, collection.regions[0].height);
 
         KJRender.Reset();
         Frames(1);
         Assert.False(collection);
         KJRender.SetSprite(first, "Sample", "Textures");
-        Assert.True(first.Collection);
-        Assert.NotSame(collection, first.Collection);
+        tk2dSpriteCollectionData again = GameObject.Find("SC: Textures/Sample").GetComponent<tk2dSpriteCollectionData>();
+        Assert.NotSame(collection, again);
     }
 
     [Fact]
