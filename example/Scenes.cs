@@ -17,8 +17,7 @@ public static class Scenes
     {
         MainCamera();
         Add(null, "AppStart", typeof(KJAppStart));
-        GameObject canvasObject = Add(null, "Canvas", typeof(Canvas), typeof(CanvasScaler));
-        canvasObject.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);
+        GameObject canvasObject = UICanvas();
         Button(canvasObject, "Duel", new Vector3(760f, 540f, 0f), () => Play(false));
         Button(canvasObject, "Targets", new Vector3(1160f, 540f, 0f), () => Play(true));
     }
@@ -53,8 +52,7 @@ public static class Scenes
         GameObject rangeBox = Add(world, "RangeBoxEnemy", typeof(RangeBox), typeof(tk2dSprite));
 
         // the UI
-        GameObject canvasObject = Add(null, "Canvas", typeof(Canvas), typeof(CanvasScaler));
-        canvasObject.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);
+        GameObject canvasObject = UICanvas();
         Canvas canvas = canvasObject.GetComponent<Canvas>();
         GameObject aimerObject = Add(canvasObject, "Aimer", typeof(Aimer));
         Aimer aimer = aimerObject.GetComponent<Aimer>();
@@ -140,6 +138,13 @@ public static class Scenes
         entry.maxAmount = maxAmount;
         entry.isHardCapped = true;
         return entry;
+    }
+
+    private static GameObject UICanvas()
+    {
+        GameObject go = Add(null, "Canvas", typeof(Canvas), typeof(CanvasScaler));
+        go.GetComponent<CanvasScaler>().referenceResolution = new Vector2(1920f, 1080f);
+        return go;
     }
 
     private static Camera MainCamera()
