@@ -40,6 +40,7 @@ public class KJCameraSubject : KJObject
     set
     {
       this.SetPosition(value);
+      this.z = value.z;
     }
     get
     {

@@ -136,12 +136,11 @@ public class KJEmitter
     {
         sizeFactor = 1f;
         float distance = Vector3.Distance(fromPosition, toPosition);
-        int amount = (int)(distance * 0.01f) * particlesPer100px;
+        int amount = (int)(distance * 0.01f * particlesPer100px);
         float value = 1;
         float nextValue;
         for (; amount > 0; amount--)
         {
-            amount--;
             nextValue = UnityEngine.Random.value;
             value = nextValue;
             Vector2 finalPosition = Vector3.Lerp(fromPosition, toPosition, value);

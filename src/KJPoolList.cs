@@ -56,6 +56,7 @@ public class KJPoolList
             if (!isHardCapped)
             {
                 poolObject = CreateNewActiveObject();
+                freeObjects.Remove(poolObject);
             }
             else
             {

@@ -98,7 +98,7 @@ public class KJSequencer
             commandList.RemoveAt(0);
             isMidExecution = false;
         }
-        if (commandList.Count == 0)
+        if (commandList.Count == 0 && state != State.Locked)
         {
             state = State.Ready;
             KJTime.Remove(Execute);

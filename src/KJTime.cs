@@ -134,7 +134,7 @@ public class KJTime : MonoBehaviour
                     currentScale += dif * scaleChangeFactor * Time.smoothDeltaTime;
                 }
             }
-            DeltaTime = currentScale * Time.smoothDeltaTime;
+            DeltaTime = IsPaused ? 0f : currentScale * Time.smoothDeltaTime;
         }
 
         public void SetTimeScaleTarget(float targetScale = 1f, float scaleChangeFactor = 15f)
@@ -248,6 +248,7 @@ public class KJTime : MonoBehaviour
 
     public static void RemoveFromObject(GameObject referenceObject)
     {
+        Singleton.CalibrateList();
         Singleton.timeList.ForEach(p => { p.CheckAndRemove(referenceObject); });
         Singleton.flashList.ForEach(p => { p.CheckAndRemove(referenceObject); });
         mustCalibrate = true;
@@ -266,6 +267,7 @@ public class KJTime : MonoBehaviour
 
     public static void RemoveGameTimers()
     {
+        Singleton.CalibrateList();
         TimeSpace gameTimeSpace = Singleton.timeSpaces[TimeSpaceType.Game];
         Singleton.timeList.ForEach(p => { p.CheckAndRemoveIfTimeSpace(gameTimeSpace); });
         Singleton.flashList.ForEach(p => { p.CheckAndRemoveIfTimeSpace(gameTimeSpace); });
@@ -274,6 +276,7 @@ public class KJTime : MonoBehaviour
 
     public static void RemoveGameAndUITimers()
     {
+        Singleton.CalibrateList();
         TimeSpace gameTimeSpace = Singleton.timeSpaces[TimeSpaceType.Game];
         TimeSpace uiTimeSpace = Singleton.timeSpaces[TimeSpaceType.UI];
         Singleton.timeList.ForEach(p => { p.CheckAndRemoveIfTimeSpace(gameTimeSpace); });

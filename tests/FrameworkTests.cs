@@ -27,6 +27,7 @@ public class TimeTests : EngineTest
         int paused = repeat, uiBefore = ui;
         Frames(30);
         Assert.Equal(paused, repeat);
+        Assert.Equal(0f, KJTime.DeltaTime);
         Assert.True(ui >= uiBefore + 4);
 
         KJTime.Resume(KJTime.TimeSpaceType.Game);
@@ -34,6 +35,13 @@ public class TimeTests : EngineTest
         Frames(30);
         Assert.Equal(paused, repeat);
         Assert.Equal(1, once);
+
+        int owned = 0;
+        GameObject owner = new GameObject("owner");
+        KJTime.Add(KJTime.TimeSpaceType.Game, () => owned++, owner, 0.1f, 0);
+        KJTime.RemoveFromObject(owner);
+        Frames(30);
+        Assert.Equal(0, owned);
     }
 
     [Fact]
@@ -69,6 +77,12 @@ public class SequencerTests : EngineTest
         locked.Unlock();
         Seconds(0.3f);
         Assert.Equal(new[] { "first", "lock", "late" }, order);
+
+        sequencer.Add(command => { order.Add("last lock"); locked = command; }, 0f, true);
+        sequencer.Add(() => order.Add("after"), 0f);
+        Assert.Equal("last lock", order[order.Count - 1]);
+        locked.Unlock();
+        Assert.Equal("after", order[order.Count - 1]);
     }
 }
 
@@ -202,9 +216,9 @@ public class PoolTests : EngineTest
         Assert.Equal(1f, loader.Progress);
 
         HashSet<KJObject> objects = new HashSet<KJObject>();
-        for(int i = 0; i < 5; i++)
+        for(int i = 0; i < 6; i++)
             objects.Add(KJPool.GetNew<KJObject>());
-        Assert.Equal(5, objects.Count);
+        Assert.Equal(6, objects.Count);
     }
 }
 
@@ -240,6 +254,9 @@ public class CameraTests : EngineTest
         Frames(1);
         Assert.Equal(-150f * 1.25f, subject.transform.localPosition.x, 1);
         Assert.Equal(1.25f, subject.transform.localScale.x, 3);
+        subject.V3Position = new Vector3(150f, 80f, 20f);
+        Frames(1);
+        Assert.Equal(1f, subject.transform.localScale.x, 3);
     }
 }
 
@@ -277,6 +294,9 @@ public class ParticleTests : EngineTest
         Assert.Equal(20f, system.First.CalibratedPosition.y, 3);
         Seconds(0.5f);
         Assert.Equal(0, system.Active);
+
+        Emitter(system).SpawnLine(Vector2.zero, new Vector2(150f, 0f));
+        Assert.Equal(30, system.Active);
     }
 
     [Fact]
