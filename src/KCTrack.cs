@@ -138,6 +138,8 @@ public class KCTrack
       this.Volume = volumeTarget;
       KJTime.Remove(RunVolumeChange);
       KJTime.Remove(EndVolumeChange);
+      if(onChangeComplete != null)
+        onChangeComplete();
     }
     else
     {

@@ -200,6 +200,8 @@ public class KJCanary : MonoBehaviour {
 		Singleton.Tracks.ForEach(p => p.SetVolumeTarget(0, 0));
 		Singleton.RenderedTrack1.SetVolumeTarget(0, 0);
 		Singleton.RenderedTrack2.SetVolumeTarget(0, 0);
+		Singleton.AmbienceTrack1.SetVolumeTarget(0, 0);
+		Singleton.AmbienceTrack2.SetVolumeTarget(0, 0);
 	}
 
 	public static AudioSource PlaySoundEffect(string soundEffect, bool randomPitch = false) {
@@ -378,7 +380,10 @@ public class KJCanary : MonoBehaviour {
 		if(currentSet.canGoToAllSets) {
 			SetType[] typeArray = (SetType[])Enum.GetValues(typeof(SetType));
 			foreach(SetType type in typeArray) {
-				nextSets.Add(SetOf(type));
+				KCSet set = SetOf(type);
+				if(set != null) {
+					nextSets.Add(set);
+				}
 			}
 		} else {
 			foreach(SetType type in currentSet.setsToGoTo) {

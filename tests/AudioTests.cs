@@ -58,6 +58,10 @@ public class AudioTests : EngineTest
         Seconds(second.lengthInSeconds);
         Assert.Same(first, canary.currentSet);
         Assert.Equal(first.name + "Ruby", ruby.CurrentAudioSource.clip.name);
+
+        first.canGoToAllSets = true;
+        Seconds(first.lengthInSeconds * 5f);
+        Assert.Contains(canary.currentSet, canary.Sets);
     }
 
     [Fact]
@@ -85,6 +89,11 @@ public class AudioTests : EngineTest
         KJDebug.IsActive = true;
         KJCanary.PlayRenderedMusic("Missing");
         Assert.Contains(Engine.Log, line => line.Contains("Track Missing is not found"));
+
+        KJCanary.PlayAmbience("AmbienceLoop", 0f);
+        Assert.Single(Playing(canary, "AmbienceLoop"));
+        KJCanary.DisableMusic();
+        Assert.Equal(0f, Playing(canary, "AmbienceLoop")[0].volume);
     }
 
     [Fact]
