@@ -83,6 +83,7 @@ public class KJBarBase : MonoBehaviour
 			currentValue = targetValue;
 			flashValue = targetValue;
 			SetBarSizeToProgress();
+			End();
 		}
 	}
 	

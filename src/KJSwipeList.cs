@@ -85,7 +85,7 @@ public class KJSwipeList : KJSwipe
         }
         else
         {
-            holderTargetPosition += new Vector2(0, beginNode * ActualNodeLength);
+            holderTargetPosition += new Vector2(0, -beginNode * ActualNodeLength);
             beginNodeStartOffset = -GetComponent<RectTransform>().rect.height * 0.5f;
         }
     }

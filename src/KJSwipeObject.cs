@@ -24,7 +24,7 @@ public class KJSwipeObject : KJObject
 	/// <param name="position">Position.</param>
 	public virtual void CalibratePosition(Vector2 position)
 	{
-		transform.localScale = Vector2.one;
+		transform.localScale = Vector3.one;
 		transform.localPosition = position;
 	}
 

@@ -82,6 +82,11 @@ public class UiTests : EngineTest
         Assert.InRange(Width(bar.flashBar), 60f, 140f);
         Seconds(1.5f);
         Assert.Equal(54f, Width(bar.flashBar), 0);
+
+        bar.isSmooth = false;
+        done = false;
+        bar.SetValue(0.5f, () => done = true);
+        Assert.True(done);
     }
 
     [Fact]
@@ -136,6 +141,7 @@ public class UiTests : EngineTest
         Assert.Equal(7, list.transform.childCount);
         Assert.Equal(Enumerable.Range(0, 7), rows.Select(r => r.Index));
         Assert.Equal(250f, rows[0].transform.localPosition.y);
+        Assert.Equal(Vector3.one, rows[0].transform.localScale);
         Assert.Equal(180f, scrollBar.thumb.rectTransform.sizeDelta.y);
 
         Drag(960f, 400f, 960f, 650f);
@@ -155,6 +161,11 @@ public class UiTests : EngineTest
         Engine.SetMouse(960f, 300f, false);
         Seconds(1f);
         Assert.Equal(250f, top.transform.localPosition.y, 2);
+
+        Engine.SetField(list, "beginNode", 2);
+        list.Deploy(20, new int[20]);
+        Seconds(1f);
+        Assert.Equal(Enumerable.Range(2, 7), rows.Select(r => r.Index).OrderBy(i => i));
     }
 
     [Fact]
