@@ -146,6 +146,10 @@ public class Unit : KJCameraSubject {
             initialVelocity = Mathf.Sqrt(2) * Mathf.Sqrt(range * Mathf.Tan(Mathf.Deg2Rad * angle)
                 + terrainHeight) / Mathf.Sqrt(arrowSpeed);
         } else {
+            // too shallow to rise that high: the angle that reaches it with the least power
+            if (range * Mathf.Tan(Mathf.Deg2Rad * angle) <= terrainHeight) {
+                angle = 45 + (int)(Mathf.Atan2(terrainHeight, range) * Mathf.Rad2Deg / 2);
+            }
             initialVelocity = Mathf.Sqrt(2 * range * Mathf.Tan(Mathf.Deg2Rad * angle)
                 - 2 * terrainHeight) / Mathf.Sqrt(arrowSpeed);
         }

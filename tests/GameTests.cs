@@ -191,6 +191,10 @@ public class GameTests : EngineTest
         Assert.Equal(Ground.NearestPeakTo(2880f), player.x);
         ShootAt(player, player.x + 500f, player.y);
         Assert.NotNull(player.lastArrow);
+
+        player.y = enemy.y + 10f * game.TargetDistance; // too high for any of the AI's usual angles
+        enemy.AIAutoFire();
+        Assert.False(float.IsNaN(Part(enemy, "NockedArrow").transform.localPosition.x));
     }
 
     [Fact]
