@@ -25,30 +25,37 @@ public static class Program
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             if(words.Length == 0)
                 continue;
-            switch(words[0])
+            try
             {
-                case "run":
-                    Engine.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
-                    break;
-                case "press":
-                case "move":
-                    Engine.SetMouse(Number(words[1]), Number(words[2]), true);
-                    Engine.RunFrames(1);
-                    break;
-                case "release":
-                    if(words.Length > 2)
+                switch(words[0])
+                {
+                    case "run":
+                        Engine.RunFrames(words.Length > 1 ? int.Parse(words[1]) : 1);
+                        break;
+                    case "press":
+                    case "move":
                         Engine.SetMouse(Number(words[1]), Number(words[2]), true);
-                    Engine.SetMouse(Input.mousePosition.x, Input.mousePosition.y, false);
-                    Engine.RunFrames(1);
-                    break;
-                case "show":
-                    Console.Write(Engine.Hierarchy());
-                    break;
-                case "quit":
-                    return 0;
-                default:
-                    Console.WriteLine(Help);
-                    break;
+                        Engine.RunFrames(1);
+                        break;
+                    case "release":
+                        if(words.Length > 2)
+                            Engine.SetMouse(Number(words[1]), Number(words[2]), true);
+                        Engine.SetMouse(Input.mousePosition.x, Input.mousePosition.y, false);
+                        Engine.RunFrames(1);
+                        break;
+                    case "show":
+                        Console.Write(Engine.Hierarchy());
+                        break;
+                    case "quit":
+                        return 0;
+                    default:
+                        Console.WriteLine(Help);
+                        break;
+                }
+            }
+            catch(Exception e) when(e is FormatException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine(Help);
             }
         }
         return 0;

@@ -100,7 +100,7 @@ public class KJCameraSubject : KJObject
     float _x = xOffset + (targetPosition.x - KJCamera.Singleton.finalPosition.x) * tFactor_Local;
     float _y = yOffset + (targetPosition.y - KJCamera.Singleton.finalPosition.y) * tFactor_Local;
 
-    return new Vector3(_x, _y, this.transform.localRotation.z);
+    return new Vector3(_x, _y, this.transform.localPosition.z);
   }
 
 }

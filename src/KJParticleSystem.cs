@@ -99,12 +99,12 @@ public class KJParticleSystem
         if (freeEmitters.Count > 0)
         {
             newEmitter = freeEmitters[0];
+            freeEmitters.RemoveAt(0);
         }
         else
         {
             newEmitter = new KJEmitter();
             newEmitter.Initialize(this);
-            freeEmitters.Add(newEmitter);
         }
 
         newEmitter.Reset();

@@ -47,7 +47,7 @@ public class KJPool : KJSingleton<KJPool> {
     {
         string prefabName = typeof(T).Name;
         GameObject newGameObject = GetNew(prefabName);
-        return newGameObject.GetComponent<T>();
+        return newGameObject == null ? null : newGameObject.GetComponent<T>();
     }
 
     private GameObject _GetNew(string prefabName)

@@ -325,7 +325,7 @@ public class KJPopUp : MonoBehaviour {
     private void UnloadCurrentContent() {
         // Unload the current content only
         if(this.currentContent != null) {
-            if(this.currentContent.isAnchor && contentStack.Count > 0) {
+            if(this.currentContent.isAnchor && contentStack.Contains(currentContent)) {
                 currentContent.gameObject.SetActive(false);
             } else {
                 this.currentContent.Terminate();

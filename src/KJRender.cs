@@ -113,6 +113,7 @@ public class KJRender : KJSingleton<KJRender>
     texture.Apply();
     RenderTexture.active = null;
     renderCamera.targetTexture = null;
+    UnityEngine.Object.Destroy(renderTexture);
     return texture;
   }
 

@@ -18,6 +18,7 @@ public class KJScrollBar : MonoBehaviour {
             gameObject.SetActive(false);
             return;
         }
+        gameObject.SetActive(true);
 
         realBarLength = GetComponent<RectTransform>().rect.height;
         thumbLength = screenLength / contentLength * realBarLength;

@@ -66,7 +66,7 @@ public class KJSequencer
     public void Resolve()
     {
         KJSequenceCommand command = null;
-        if (state == State.Ready && (command = CurrentCommand) != null)
+        if (state == State.Ready && !isMidExecution && (command = CurrentCommand) != null)
         {
             state = State.Resolving;
             float delay = command.delay;

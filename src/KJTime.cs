@@ -257,11 +257,11 @@ public class KJTime : MonoBehaviour
     public static void RemoveAll()
     {
         Singleton.timeList.ForEach(p => { p.isActive = false; });
-        Singleton.flashList.ForEach(p => { p.isActive = false; });
+        Singleton.flashList.ForEach(p => { if (p.isActive) { p.FlashOff(); } p.isActive = false; });
 
         Singleton.timeDictionary.Clear();
-        Singleton.timeList.Clear();
-        Singleton.flashList.Clear();
+        Singleton.timeList = new List<TimerPair>();
+        Singleton.flashList = new List<FlashPair>();
         Singleton.flashDictionary.Clear();
     }
 
@@ -424,6 +424,7 @@ public class KJTime : MonoBehaviour
             this.originObject = originObject;
             this.timesToFlash = timesToFlash;
             timesFlashed = 0;
+            currentGapInSeconds = 0f;
             maxGapInSeconds = gap;
             hasFlashedOn = false;
             isActive = true;

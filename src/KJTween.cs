@@ -379,7 +379,7 @@ public class KJTween
 		}
 		
 		tween.SetColor(colorTarget);
-		tween.SetCalibrateStart(onProgress, duration, onComplete, KJ.EaseType.Linear, timeSpaceType, isLoop, KJTween.Type.To);
+		tween.SetCalibrateStart(onProgress, duration, onComplete, easeType, timeSpaceType, isLoop, KJTween.Type.To);
 		
 		return tween;
 	}
