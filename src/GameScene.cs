@@ -200,7 +200,7 @@ public class GameScene : MonoBehaviour {
         }
     }
 
-    public float TargetHight {
+    public float TargetHeight {
         get {
             return Singleton.player.y - Singleton.enemy.y;
         }
@@ -235,7 +235,7 @@ public class GameScene : MonoBehaviour {
     public void Regame() {
         KJCanary.PlaySoundEffect("Positive");
         if (KJSingleton<AdManager>.Singleton.IsAdsReady
-            && UnityAdsHelper.CheckConnecttion) {
+            && UnityAdsHelper.CheckConnection) {
             ShowAds();
         } else {
             Reset();
@@ -261,7 +261,7 @@ public class GameScene : MonoBehaviour {
         KJSingleton<InputController>.Singleton.Lock();
         if (KJAchievementManager.Singleton.IsAuthenticated) {
             PopupMenu.Deploy("Menu", string.Empty,
-                "Highscores", HightScore,
+                "Highscores", HighScore,
                 "Achievements", Achievement,
                 "Restart", ResetOnPopup,
                 "Exit", ExitToMenu);
@@ -287,7 +287,7 @@ public class GameScene : MonoBehaviour {
         KJSingleton<InputController>.Singleton.Unlock();
     }
 
-    void HightScore() {
+    void HighScore() {
         KJCanary.PlaySoundEffect("Positive");
         Debug.Log("HighScore");
         KJAchievementManager.Singleton.ShowScore();

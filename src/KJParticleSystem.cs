@@ -88,9 +88,9 @@ public class KJParticleSystem
 
     public virtual KJParticle RecycleParticle()
     {
-        KJParticle recossedParticle = activeList[0];
+        KJParticle recycledParticle = activeList[0];
         activeList.RemoveAt(0);
-        return recossedParticle;
+        return recycledParticle;
     }
 
     public virtual KJEmitter GetNewEmitter()

@@ -19,18 +19,18 @@ public class KJPool : KJSingleton<KJPool> {
         public int loadPerFrame;
     }
 
-    private Dictionary<string, KJPoolList> activeListDictionary;
+    private Dictionary<string, KJPoolList> poolListDictionary;
 
     protected override void OnInitialize()
     {
-        activeListDictionary = new Dictionary<string, KJPoolList>();
+        poolListDictionary = new Dictionary<string, KJPoolList>();
     }
 
     public KJLoader AddPoolList(PoolEntry poolEntry)
     {
         string key = poolEntry.modelPrefab.name;
         KJPoolList poolList = new KJPoolList(poolHolder);
-        activeListDictionary.Add(key, poolList);
+        poolListDictionary.Add(key, poolList);
         return poolList.Initialize(
             poolEntry.modelPrefab, 
             poolEntry.maxAmount, 
@@ -52,19 +52,19 @@ public class KJPool : KJSingleton<KJPool> {
 
     private GameObject _GetNew(string prefabName)
     {
-        if (!activeListDictionary.ContainsKey(prefabName))
+        if (!poolListDictionary.ContainsKey(prefabName))
         {
             KJ.Debug.LogHeader("Error", "A pool has not been initialized yet for this object: "+prefabName, KJ.DColor.Red);
             return null;
         }
 
-        KJPoolList poolList = activeListDictionary[prefabName];
+        KJPoolList poolList = poolListDictionary[prefabName];
         return poolList.GetNew();
     }
 
     public void DeactivateAll()
     {
-        foreach (var pool in activeListDictionary.Values)
+        foreach (var pool in poolListDictionary.Values)
         {
             pool.DeactivateAll();
         }
@@ -78,9 +78,9 @@ public class KJPool : KJSingleton<KJPool> {
 
     public void Deactivate(string prefabName)
     {
-        if (activeListDictionary.ContainsKey(prefabName))
+        if (poolListDictionary.ContainsKey(prefabName))
         {
-            KJPoolList poolList = activeListDictionary[prefabName];
+            KJPoolList poolList = poolListDictionary[prefabName];
             poolList.DeactivateAll();
         }
         else
@@ -92,7 +92,7 @@ public class KJPool : KJSingleton<KJPool> {
     public void Clear()
     {
         DeactivateAll();
-        activeListDictionary.Clear();
+        poolListDictionary.Clear();
         if (poolHolder != null)
         {
             UnityEngine.Object.Destroy(poolHolder);

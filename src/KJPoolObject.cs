@@ -4,7 +4,7 @@ public class KJPoolObject : MonoBehaviour
 {
     private KJ.VoidDelegate onActivate;
     private KJ.VoidDelegate onDeactivate;
-    private KJPoolList activeList;
+    private KJPoolList poolList;
     private bool isActive;
     private string name = "Unnamed";
 
@@ -17,7 +17,7 @@ public class KJPoolObject : MonoBehaviour
     public void SetPoolInfo(KJPoolList poolList, string objectName)
     {
         gameObject.SetActive(false);
-        activeList = poolList;
+        this.poolList = poolList;
         name = objectName;
     }
 
@@ -36,7 +36,7 @@ public class KJPoolObject : MonoBehaviour
         if (isActive)
         {
             Recycle();
-            activeList.SwitchToFree(this);
+            poolList.SwitchToFree(this);
             isActive = false;
         }
     }

@@ -36,7 +36,7 @@ public class KJSwipe : KJUIGizmo
 
     private Vector2 mousePosition;
 
-    private bool isPreesedFromLastUpdate = false;
+    private bool isPressedFromLastUpdate = false;
 
     private Vector2 startPos = Vector2.zero;
 
@@ -75,7 +75,7 @@ public class KJSwipe : KJUIGizmo
 
     protected Vector2 holderTargetPosition;
 
-    protected Vector2 actaulTargetPostion;
+    protected Vector2 actualTargetPosition;
 
     private float factorLerp = 0f;
 
@@ -254,7 +254,7 @@ public class KJSwipe : KJUIGizmo
             if (!IsInAreaOfInterest(mousePosition))
                 return;
 
-            if (!isPreesedFromLastUpdate)
+            if (!isPressedFromLastUpdate)
                 BeginPhase();
             else
                 MovePhase();
@@ -273,7 +273,7 @@ public class KJSwipe : KJUIGizmo
 
         totalDirection = Vector2.zero;
 
-        isPreesedFromLastUpdate = true;
+        isPressedFromLastUpdate = true;
 
         pressTime = 0;
     }
@@ -291,23 +291,23 @@ public class KJSwipe : KJUIGizmo
         if (pressTime > PIVOT_TIME && onHoldSwipe != null)
             onHoldSwipe();
 
-        actaulTargetPostion = beginTouchPosition + totalDirection;
+        actualTargetPosition = beginTouchPosition + totalDirection;
 
-        holderTargetPosition = actaulTargetPostion;
+        holderTargetPosition = actualTargetPosition;
 
         SetElastic();
     }
 
     private void EndPhase()
     {
-        if (isPreesedFromLastUpdate)
+        if (isPressedFromLastUpdate)
         {
             OnSwipeEnd();
 
             if (onReleaseSwipe != null)
                 onReleaseSwipe();
 
-            isPreesedFromLastUpdate = false;
+            isPressedFromLastUpdate = false;
         }
     }
 
@@ -315,17 +315,17 @@ public class KJSwipe : KJUIGizmo
     {
         if (IsHorizon)
         {
-            if (actaulTargetPostion.x < beginBound)
-                CalculateElastic(actaulTargetPostion.x, beginBound, -1);
-            else if (actaulTargetPostion.x > endBound)
-                CalculateElastic(actaulTargetPostion.x, endBound, 1);
+            if (actualTargetPosition.x < beginBound)
+                CalculateElastic(actualTargetPosition.x, beginBound, -1);
+            else if (actualTargetPosition.x > endBound)
+                CalculateElastic(actualTargetPosition.x, endBound, 1);
         }
         else
         {
-            if (actaulTargetPostion.y > beginBound)
-                CalculateElastic(actaulTargetPostion.y, beginBound, 1);
-            else if (actaulTargetPostion.y < endBound)
-                CalculateElastic(actaulTargetPostion.y, endBound, -1);
+            if (actualTargetPosition.y > beginBound)
+                CalculateElastic(actualTargetPosition.y, beginBound, 1);
+            else if (actualTargetPosition.y < endBound)
+                CalculateElastic(actualTargetPosition.y, endBound, -1);
         }
     }
 
@@ -400,7 +400,7 @@ public class KJSwipe : KJUIGizmo
 
         currentPosition = Vector2.Lerp(currentPosition, targetPosition, factorLerp);
 
-        isLerpComplete(ref currentPosition, targetPosition);
+        SnapIfLerpComplete(ref currentPosition, targetPosition);
 
 		OnMove();
     }
@@ -430,7 +430,7 @@ public class KJSwipe : KJUIGizmo
     {
     }
 
-    private void isLerpComplete(ref Vector2 currentPosition, Vector2 targetPosition)
+    private void SnapIfLerpComplete(ref Vector2 currentPosition, Vector2 targetPosition)
     {
         if (CalculateDistance(currentPosition, targetPosition) < TERMINATE_POINT)
             currentPosition = targetPosition;

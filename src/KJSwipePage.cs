@@ -20,7 +20,7 @@ public class KJSwipePage : KJSwipe
 
     private float pageWidth = Screen.width;
     
-    private float pageheight = Screen.height;
+    private float pageHeight = Screen.height;
 
     public void Deploy(int count, IList list)
     {
@@ -36,10 +36,10 @@ public class KJSwipePage : KJSwipe
         currentPage = beginNode;
 
         pageWidth = swipeObjects[0].GetComponent<RectTransform>().rect.width + gapPerObject;
-        pageheight = swipeObjects[0].GetComponent<RectTransform>().rect.height + gapPerObject;
+        pageHeight = swipeObjects[0].GetComponent<RectTransform>().rect.height + gapPerObject;
 
         scrollAreaWidth = pageWidth * maxPage;
-        scrollAreaHeight = pageheight * maxPage;
+        scrollAreaHeight = pageHeight * maxPage;
     }
 
     protected override void DeploySwipeObject()
@@ -66,7 +66,7 @@ public class KJSwipePage : KJSwipe
 			if (IsHorizon)
 				return new Vector2(currentPage * pageWidth + beginOffset, originPosition.y);
 			else
-				return new Vector2(originPosition.x, -currentPage * pageheight + beginOffset);
+				return new Vector2(originPosition.x, -currentPage * pageHeight + beginOffset);
 		}
 	}
 
@@ -85,7 +85,7 @@ public class KJSwipePage : KJSwipe
         if (IsHorizon)
             compare = totalDirection.x * gravity / pageWidth;
         else
-            compare = -totalDirection.y * gravity / pageheight;
+            compare = -totalDirection.y * gravity / pageHeight;
 
         if (compare > pivotPercent)
             currentPage++;
@@ -125,6 +125,6 @@ public class KJSwipePage : KJSwipe
         if(IsHorizon)
             return new Vector2(beginOffset + position.x + pageWidth * (index - 1), 0);
 
-        return new Vector2(0, beginOffset + position.y - pageheight * (index - 1));
+        return new Vector2(0, beginOffset + position.y - pageHeight * (index - 1));
 	}
 }

@@ -87,12 +87,12 @@ public class Unit : KJCameraSubject {
         int angle;
         bool isShootOut = false;
         bool enemyParching = false;
-        bool enemyOnHight = false;
-        enemyOnHight = CheckHightTerrain();
+        bool enemyOnHigh = false;
+        enemyOnHigh = CheckHighTerrain();
         enemyParching = CheckEnemyTerrain();
         percenHit = 50 + GameScene.Singleton.score;
         range = GameScene.Singleton.TargetDistance;
-        terrainHeight = Mathf.Abs(GameScene.Singleton.TargetHight);
+        terrainHeight = Mathf.Abs(GameScene.Singleton.TargetHeight);
         angle = Random.Range(20, 75);
         isShootOut = false;
         if (minShoot > 0) {
@@ -103,7 +103,7 @@ public class Unit : KJCameraSubject {
                 if (lastArrow != null) {
                     if (lastArrow.x - rival.x > x - lastArrow.x) {
 
-                        if (enemyOnHight) {
+                        if (enemyOnHigh) {
                             angle = 80;
                         } else {
                             angle = Random.Range(50, 70);
@@ -116,7 +116,7 @@ public class Unit : KJCameraSubject {
                 if (lastArrow != null) {
                     if (lastArrow.x - rival.x > x - lastArrow.x) {
 
-                        if (enemyOnHight) {
+                        if (enemyOnHigh) {
                             angle = 80;
                         } else {
                             angle = Random.Range(50, 70);
@@ -142,7 +142,7 @@ public class Unit : KJCameraSubject {
             isShootOut = false;
         }
         
-        if (GameScene.Singleton.TargetHight < 0) {
+        if (GameScene.Singleton.TargetHeight < 0) {
             initialVelocity = Mathf.Sqrt(2) * Mathf.Sqrt(range * Mathf.Tan(Mathf.Deg2Rad * angle)
                 + terrainHeight) / Mathf.Sqrt(arrowSpeed);
         } else {
@@ -183,7 +183,7 @@ public class Unit : KJCameraSubject {
         KJTime.Add(AIFire, 0.5f, 1);
     }
 
-    bool CheckHightTerrain() {
+    bool CheckHighTerrain() {
         float posY = 0;
         int range = 0;
         for(int i = 0, max = 150; i <= max; i += 30) {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public static class UnityAdsHelper {
-    public static bool CheckConnecttion {
+    public static bool CheckConnection {
         get {
             return Application.internetReachability != NetworkReachability.NotReachable;
         }
