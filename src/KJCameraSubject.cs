@@ -80,9 +80,9 @@ public class KJCameraSubject : KJObject
     if(isSizeScaling)
     {
       if(isFlipped)
-        this.transform.localScale = new Vector2(-1f, 1f) * tFactor_Local * 1f * Scale;
+        this.transform.localScale = new Vector2(-1f, 1f) * tFactor_Local * Scale;
       else
-        this.transform.localScale = Vector2.one * tFactor_Local * 1f * Scale;
+        this.transform.localScale = Vector2.one * tFactor_Local * Scale;
     }
   }
 

@@ -162,8 +162,8 @@ public class KJCanary : MonoBehaviour {
 	private void Initialize() {
 		KJ.Debug.Log("Canary Initialized", KJ.DColor.SooSoo);
 
-		IsMusicEnabled = PlayerPrefs.GetInt(tMusic, 1) == 1 ? true : false;
-		IsSoundEnabled = PlayerPrefs.GetInt(tSound, 1) == 1 ? true : false;
+		IsMusicEnabled = PlayerPrefs.GetInt(tMusic, 1) == 1;
+		IsSoundEnabled = PlayerPrefs.GetInt(tSound, 1) == 1;
 
 		RenderedTrack1 = new KCTrack(TrackType.Emerald, this.gameObject);
 		RenderedTrack2 = new KCTrack(TrackType.Emerald, this.gameObject);

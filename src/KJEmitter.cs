@@ -284,8 +284,8 @@ public class KJEmitter
         orbitFactor = 2 * Mathf.PI / emitterData.orbitCount;
         isBursting = false;
         firstConnection = true;
-        isConnected = (emitterData.minimumGap == 0) ? false : true;
-        isOrbit = (emitterData.orbitCount == 0) ? false : true;
+        isConnected = emitterData.minimumGap != 0;
+        isOrbit = emitterData.orbitCount != 0;
     }
 
     public void SetObjectLink(GameObject target)

@@ -64,9 +64,9 @@ public class KJInput : KJSingleton<KJInput> {
 	public static Vector2 SetRatioForCanvas(CanvasScaler canvasScaler) {
 		Vector2 canvasReferenceResolution = canvasScaler.referenceResolution;
 		savedCanvasRatio = canvasReferenceResolution;
-		screenRatio.x = (float)canvasReferenceResolution.x/(float)Screen.width;
-		screenRatio.y = (float)canvasReferenceResolution.y/(float)Screen.height;
-		return new Vector2((float)canvasReferenceResolution.x/(float)Screen.width, (float)canvasReferenceResolution.y/(float)Screen.height);
+		screenRatio.x = canvasReferenceResolution.x/Screen.width;
+		screenRatio.y = canvasReferenceResolution.y/Screen.height;
+		return new Vector2(canvasReferenceResolution.x/Screen.width, canvasReferenceResolution.y/Screen.height);
 	}
 
 	public static Vector2 GetActualTouchPosition(Vector2 point, CanvasScaler canvasScaler) {

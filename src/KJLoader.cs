@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class KJLoader {
 	public float Progress {
-		get { return (float)currentOrder / (float)maxOrders; }
+		get { return (float)currentOrder / maxOrders; }
 	}
 
 	private KJ.IntDelegate onIntExecute;

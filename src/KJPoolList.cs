@@ -94,7 +94,7 @@ public class KJPoolList
 
     private KJPoolObject CreateNewActiveObject()
     {
-        GameObject theObject = UnityEngine.Object.Instantiate(modelPrefab) as GameObject;
+        GameObject theObject = UnityEngine.Object.Instantiate(modelPrefab);
         string objName = name + " " + (objectCount++);
         theObject.name = objName;
 

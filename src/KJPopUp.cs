@@ -104,7 +104,7 @@ public class KJPopUp : MonoBehaviour {
         T          content;
         GameObject obj;
 
-        obj = (GameObject)Instantiate(prefab);
+        obj = Instantiate(prefab);
         content = obj.GetComponent<T>();
         content.Initialize();
 

@@ -72,7 +72,7 @@ public class KJSwipeList : KJSwipe
 
         for (int i = 0; i < ObjectPerScreen - temp; i++)
         {
-            swipeObjectList.Add((KJSwipeObject)Instantiate(prefab, Vector2.zero, Quaternion.identity));
+            swipeObjectList.Add(Instantiate(prefab, Vector2.zero, Quaternion.identity));
         }
 	}
 

@@ -328,7 +328,7 @@ public class KJTime : MonoBehaviour
             maxGapInSeconds = gapInSeconds;
             maxRepeatCount = repeatCount;
             isActive = true;
-            isFrameUpdate = (maxGapInSeconds == 0) ? true : false;
+            isFrameUpdate = maxGapInSeconds == 0;
             currentRepeatCount = 0;
             currentGapInSeconds = 0f;
         }
