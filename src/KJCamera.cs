@@ -233,7 +233,7 @@ public class KJCamera : MonoBehaviour
 
   private void _SetCameraTo(Vector3 targetPosition)
   {
-    this.targetPosition = new Vector3(targetPosition.x, targetPosition.y, targetPosition.z);
+    this.targetPosition = targetPosition;
     this.cameraPosition = targetPosition;
     this.finalPosition = targetPosition;
   }

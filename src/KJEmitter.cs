@@ -137,14 +137,11 @@ public class KJEmitter
         sizeFactor = 1f;
         float distance = Vector3.Distance(fromPosition, toPosition);
         int amount = (int)(distance * 0.01f * particlesPer100px);
-        float value = 1;
-        float nextValue;
         for (; amount > 0; amount--)
         {
-            nextValue = UnityEngine.Random.value;
-            value = nextValue;
+            float value = UnityEngine.Random.value;
             Vector2 finalPosition = Vector3.Lerp(fromPosition, toPosition, value);
-            float finalDecayMultiplier = endDecayFactor + (value * 1f);
+            float finalDecayMultiplier = endDecayFactor + value;
             if (finalDecayMultiplier > 1)
             {
                 finalDecayMultiplier = 1;

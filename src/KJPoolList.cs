@@ -47,9 +47,8 @@ public class KJPoolList
         KJPoolObject poolObject = null;
         if (freeObjects.Count > 0)
         {
-            int index = 0;
-            poolObject = freeObjects[index];
-            freeObjects.RemoveAt(index);
+            poolObject = freeObjects[0];
+            freeObjects.RemoveAt(0);
         }
         else
         {

@@ -56,10 +56,8 @@ public class KJPopUpContent : MonoBehaviour {
         // Halt all button processes.
         KJButtonAnimatorCore[] animators = gameObject.GetComponentsInChildren<KJButtonAnimatorCore>();
 
-        int index = 0;
         foreach(KJButtonAnimatorCore animator in animators) {
             animator.Terminate();
-            index++;
         }
     }
 }

@@ -265,7 +265,7 @@ public class KJSwipe : KJUIGizmo
 
     private void BeginPhase()
     {
-        startPos = new Vector2(mousePosition.x, mousePosition.y);
+        startPos = mousePosition;
 
         beginTouchPosition = holderCurrentPosition;
 
@@ -280,11 +280,11 @@ public class KJSwipe : KJUIGizmo
 
     private void MovePhase()
     {
-        direction = new Vector2(mousePosition.x, mousePosition.y) - startPos;
+        direction = mousePosition - startPos;
 
-        totalDirection -= new Vector2(direction.x * SWIPE_FACTOR, direction.y * SWIPE_FACTOR);
+        totalDirection -= direction * SWIPE_FACTOR;
 
-        startPos = new Vector2(mousePosition.x, mousePosition.y);
+        startPos = mousePosition;
 
         pressTime += Time.deltaTime;
 

@@ -169,7 +169,6 @@ public class KJTween
 		KJ.EaseType easeType = KJ.EaseType.Out, KJTime.TimeSpaceType timeSpaceType = KJTime.TimeSpaceType.Game, bool isLoop = false,
 		KJ.FloatDelegate onProgress = null)
 	{
-		Vector3 startvector = kjObject.Position;
 		return _MoveTo(kjObject, null, GetVectorForAxis(amount, KJ.Axis.X), Type.SingleTo, duration, onComplete, easeType, timeSpaceType, isLoop, onProgress);
 	}
 	
@@ -178,7 +177,6 @@ public class KJTween
 		KJ.EaseType easeType = KJ.EaseType.Out, KJTime.TimeSpaceType timeSpaceType = KJTime.TimeSpaceType.Game, bool isLoop = false,
 		KJ.FloatDelegate onProgress = null)
 	{
-		Vector3 startvector = gameObject.transform.localPosition;
 		return _MoveTo(null, gameObject, GetVectorForAxis(amount, KJ.Axis.X), Type.SingleTo, duration, onComplete, easeType, timeSpaceType, isLoop, onProgress);
 	}
 	
@@ -219,7 +217,6 @@ public class KJTween
 		KJ.EaseType easeType = KJ.EaseType.Out, KJTime.TimeSpaceType timeSpaceType = KJTime.TimeSpaceType.Game, bool isLoop = false, 
 		KJ.FloatDelegate onProgress = null)
 	{
-		Vector3 startvector = kjObject.Position;
 		return _MoveTo(kjObject, null, GetVectorForAxis(amount, KJ.Axis.Y), Type.SingleTo, duration, onComplete, easeType, timeSpaceType, isLoop, onProgress, KJ.Axis.Y);
 	}
 	
@@ -228,7 +225,6 @@ public class KJTween
 		KJ.EaseType easeType = KJ.EaseType.Out, KJTime.TimeSpaceType timeSpaceType = KJTime.TimeSpaceType.Game, bool isLoop = false, 
 		KJ.FloatDelegate onProgress = null)
 	{
-		Vector3 startvector = gameObject.transform.localPosition;
 		return _MoveTo(null, gameObject, GetVectorForAxis(amount, KJ.Axis.Y), Type.SingleTo, duration, onComplete, easeType, timeSpaceType, isLoop, onProgress, KJ.Axis.Y);
 	}
 	

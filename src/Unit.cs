@@ -185,9 +185,7 @@ public class Unit : KJCameraSubject {
 
     bool CheckHighTerrain() {
         float posY = 0;
-        int range = 0;
-        for(int i = 0, max = 150; i <= max; i += 30) {
-            range = i;
+        for(int range = 0, max = 150; range <= max; range += 30) {
             posY = KJSingleton<TerrainManager>.Singleton.YPointForX(x - range);
             if (posY > y + 75 * 2) {
                 return true;
@@ -198,9 +196,7 @@ public class Unit : KJCameraSubject {
 
     bool CheckEnemyTerrain() {
         float posY = 0;
-        int range = 0;
-        for (int i = 0, max = 300; i <= max; i += 30) {
-            range = i;
+        for (int range = 0, max = 300; range <= max; range += 30) {
             posY = KJSingleton<TerrainManager>.Singleton.YPointForX(x - range);
             if (posY > y + 50) {
                 return true;
