@@ -3,7 +3,7 @@ using UnityEngine;
 public class Aimer : MonoBehaviour {
     // A drag this long, as a share of the screen's height, is full power.
     const float kFullPowerDrag = 0.35f;
-    const float kRad2Euler = -57.29578f;
+    const float kRad2Euler = -Mathf.Rad2Deg;
 
     [SerializeField]
     AimerLine aimerLine;

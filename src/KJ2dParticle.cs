@@ -24,7 +24,7 @@ public class KJ2dParticle : KJParticle {
         KJRender.SetSprite(sprite, name, directory);
     }
 
-    private static Vector3 VectorRad2Eul = new Vector3(0, 0, 360f / -6.2831855f);
+    private static Vector3 VectorRad2Eul = new Vector3(0, 0, -Mathf.Rad2Deg);
     public override bool Run(float DeltaTime) {
         bool returnValue = base.Run(DeltaTime);
         gameObject.transform.localPosition = CalibratedPosition;

@@ -6,7 +6,7 @@ public class KJAutoRotator : MonoBehaviour
   [SerializeField]
   private float speed = 3.5f;
 
-  private const float Rad2Eul = -57.295779513f;
+  private const float Rad2Eul = -Mathf.Rad2Deg;
   private static Vector3 VectorRad2Eul = new Vector3(0f, 0f, Rad2Eul);
   
   private void Update()

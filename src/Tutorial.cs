@@ -118,7 +118,7 @@ public class Tutorial : MonoBehaviour
         
         aimerLine.Set(distanceLine * scaleFactor);
 
-        aimerLine.transform.eulerAngles = new Vector3(0, 0, direction * -57.29578f);
+        aimerLine.transform.eulerAngles = new Vector3(0, 0, direction * -Mathf.Rad2Deg);
         aimerLine.transform.position = Vector3.Lerp(originalPos, currentPoint, 0.5f);
     }
 
