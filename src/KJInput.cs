@@ -66,7 +66,7 @@ public class KJInput : KJSingleton<KJInput> {
 		savedCanvasRatio = canvasReferenceResolution;
 		screenRatio.x = canvasReferenceResolution.x/Screen.width;
 		screenRatio.y = canvasReferenceResolution.y/Screen.height;
-		return new Vector2(canvasReferenceResolution.x/Screen.width, canvasReferenceResolution.y/Screen.height);
+		return screenRatio;
 	}
 
 	public static Vector2 GetActualTouchPosition(Vector2 point, CanvasScaler canvasScaler) {
